@@ -11,7 +11,9 @@ namespace Global_Fleet_und_Trade
         [STAThread]
         static void Main()
         {
+#if NETCOREAPP3_0_OR_GREATER
             Application.SetHighDpiMode(HighDpiMode.PerMonitorV2);
+#endif
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
