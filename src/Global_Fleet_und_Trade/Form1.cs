@@ -57,12 +57,7 @@ namespace Global_Fleet_und_Trade
             try
             {
                 CoreWebView2EnvironmentOptions options =
-                    new CoreWebView2EnvironmentOptions(
-                        null,
-                        null,
-                        null,
-                        false
-                    )
+                    new CoreWebView2EnvironmentOptions
                     {
                         AdditionalBrowserArguments =
                             "--autoplay-policy=no-user-gesture-required"

@@ -18,15 +18,6 @@ namespace Microsoft.Web.WebView2.Core
 
     public class CoreWebView2EnvironmentOptions
     {
-        public CoreWebView2EnvironmentOptions(
-            string additionalBrowserArguments,
-            string language,
-            string targetCompatibleBrowserVersion,
-            bool allowSingleSignOnUsingOSPrimaryAccount)
-        {
-            AdditionalBrowserArguments = additionalBrowserArguments;
-        }
-
         public string AdditionalBrowserArguments { get; set; }
     }
 
