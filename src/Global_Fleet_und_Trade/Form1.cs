@@ -490,9 +490,7 @@ namespace Global_Fleet_und_Trade
 
                 await webView.CoreWebView2.Profile
                     .ClearBrowsingDataAsync(
-                        Microsoft.Web.WebView2.Core
-                            .CoreWebView2BrowsingDataKinds
-                            .DiskCache
+                        CoreWebView2BrowsingDataKinds.DiskCache
                     );
 
                 RestoreWebViewZoom100();
