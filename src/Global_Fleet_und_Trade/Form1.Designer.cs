@@ -32,14 +32,14 @@ namespace Global_Fleet_und_Trade
             //
             // Form1
             // 
-            base.SuspendLayout();
-            base.AutoScaleDimensions = new System.Drawing.SizeF(7F, 15F);
-            base.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            base.ClientSize = new System.Drawing.Size(800, 450);
-            base.Name = "Form1";
+            this.SuspendLayout();
+            this.AutoScaleDimensions = new System.Drawing.SizeF(7F, 15F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.ClientSize = new System.Drawing.Size(800, 450);
+            this.Name = "Form1";
             this.Text = "Global Fleet & Trade";
             this.Load += new System.EventHandler(this.Form1_Load);
-            base.ResumeLayout(false);
+            this.ResumeLayout(false);
         }
 
         #endregion
